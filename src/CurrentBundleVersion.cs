@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public static class CurrentBundleVersion {
+
+    public static readonly string version = "1.1.6";
+
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+public class MeshTest : MonoBehaviour {
+	// Use this for initialization
+	void Start () {
+		// Reading mesh gives this object its own mesh copy and leaves the shared mesh untouched.
+		Mesh m = this.gameObject.transform.GetComponent<MeshFilter>().mesh;
+		m.uv[0].x = 0.5f;
+		m.uv[0].y = 0.5f;
+		m.uv[1].x = 0.7f;
+		m.uv[1].y = 0.7f;
+	}
+	// Update is called once per frame
+	void Update () {
+	}
+}
