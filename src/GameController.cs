@@ -476,15 +476,8 @@ public class GameController : MonoBehaviour
 			ChangeState (PLAY_STATE.ST_UP_STOP);
 			//shake
 			StartCoroutine(Util.Shake (Camera.main.gameObject, 0.2f, 0.3f, 1.0f, 1.0f));
-			bool res = EndPlay(true);
-			if (res)
-			{
-				ShowResult (true);
-			}
-			else
-			{
-				ShowResult (true);
-			}
+			EndPlay(true);
+			ShowShare ();
 		}
 		else 
 		{
@@ -918,9 +911,19 @@ public class GameController : MonoBehaviour
 	{
 	}
 	
+	/// <summary>
+	/// Ads wait until the player has made MIN_PLAY_COUNT_FOR_ADS runs in all, then come every
+	/// ADS_SHOW_INTERVAL runs of this session; a rewarded video just watched skips one turn.
+	/// </summary>
 	private bool IsAdsTurn ()
 	{
-		return false;
+		if (isJustAdsWatch)
+		{
+			isJustAdsWatch = false;
+			return false;
+		}
+		return User.Instance.GetTotalPlayCount () >= GameConfig.MIN_PLAY_COUNT_FOR_ADS
+			&& playCount % GameConfig.ADS_SHOW_INTERVAL == 0;
 	}
 
 	bool isAdsDirty = true;
@@ -1562,7 +1565,7 @@ public class GameController : MonoBehaviour
 
 	bool IsShowAds ()
 	{
-		return false;
+		return GameConfig.SHOW_ADS && !User.Instance.IsAdsRemoved ();
 	}
 	
 	private void TestShowAds ()
@@ -1623,10 +1626,15 @@ public class GameController : MonoBehaviour
 
 	public void CheckCapture ()
 	{
+		if (isScreenShotDirty)
+		{
+			DoCapture ();
+		}
 	}
 
 	public void DoCapture ()
 	{
+		StartCoroutine (TakeScreenShot ());
 	}
 	
 	public void DoCapture1 ()

@@ -166,6 +166,6 @@ public class PlayerData
 	}
 	public int GetCash()
 	{
-		return 99988889;
+		return this.cash;
 	}
 }

@@ -15,6 +15,9 @@ public class User
     string LINK_IDX = "link_idx";
     string GAME_LINK_IDX = "gal_idx";
 
+    public const int MAX_NUM_OF_CHARATERS = 16;
+    public const int MAX_PLAYER_LEVEL = 7;
+
     bool adsRemoved;
 
     int totalPlayCount;
