@@ -123,7 +123,7 @@ public class IngameUI : MonoBehaviour {
 		var state = GameController.Instance.GetPlayState();
 		// Outside these states the arrow keeps its last visibility; Pause hides it and only this
 		// line brings it back.
-		if(state == GameController.PLAY_STATE.ST_PLAY || state == GameController.PLAY_STATE.ST_DOWN_PREPARE) {
+		if(state == GameController.PLAY_STATE.ST_UP_STOP || state == GameController.PLAY_STATE.ST_DOWN_PREPARE) {
 			rightArrow.SetActive(Map.Instance.IsHoleOut());
 		}
 		

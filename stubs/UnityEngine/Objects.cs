@@ -47,6 +47,7 @@ namespace UnityEngine
 			transform = new Transform();
 			Engine.Attach(this, transform);
 		}
+		public GameObject gameObject => this;
 		public bool activeSelf => selfActive;
 		public bool activeInHierarchy => selfActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value)
@@ -65,6 +66,12 @@ namespace UnityEngine
 		{
 			var list = new List<T>();
 			foreach (var c in comps) if (c is T t) list.Add(t);
+			return list.ToArray();
+		}
+		public T[] GetComponentsInChildren<T>() where T : Component
+		{
+			var list = new List<T>(GetComponents<T>());
+			foreach (var t in transform.children) list.AddRange(t.gameObject.GetComponentsInChildren<T>());
 			return list.ToArray();
 		}
 		public T AddComponent<T>() where T : Component, new() => (T)AddComponent(typeof(T));
