@@ -67,7 +67,7 @@ public class Map : MonoBehaviour {
 	static float[] burstY = new float[] { 0.2f, 0.5f, 0.7f, 0.5f, 0.2f };
 	
 	/// <summary>
-	/// A floor rock and the ceiling rock over it, gridWidth cells wide from gridX.
+	/// A floor rock and the ceiling rock over it, width grid cells wide from gridX.
 	/// </summary>
 	class Column {
 		public Rock up;
@@ -870,7 +870,8 @@ public class Map : MonoBehaviour {
 		if (Random.Range(0, 100) < data.holeLeftPercent) {
 			column = PickColumn(Mathf.Max(left + 0.5f, heroX - reach), heroX - 1f, old);
 		} else if (Random.Range(0, 100) < data.holeOutPercent) {
-			column = PickColumn(right, Mathf.Clamp(heroX + reach, right, right + 2.5f), old);
+			// A column whose left edge is in reach will do: columns are at most 2 units wide.
+			column = PickColumn(right, Mathf.Clamp(heroX + reach, right, right + 2.5f) + 2f, old);
 		}
 		if (column == null) {
 			column = PickColumn(heroX + 1.5f, Mathf.Clamp(heroX + reach, heroX + 2.5f, right - 0.5f), old);

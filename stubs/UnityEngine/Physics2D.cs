@@ -134,6 +134,7 @@ namespace UnityEngine
 					body.transform.position = pos;
 					body.velocity = v;
 				}
+				else body.transform.position += (Vector3)(body.velocity * dt);
 				if (hasBox) Triggers(body, box);
 			}
 		}
