@@ -55,6 +55,7 @@ public class JobTests
 			p.Do("touch rightButton 0.5");
 			Assert.True(Hero.Instance.transform.position.x > 2);
 			Assert.Equal(Game.GetDistance().ToString(), Text("meterObject").text);
+			Assert.True(Play.Hole().effectObject.activeSelf);
 			p.SurviveSlams(2);
 			Assert.NotNull(Play.Hole());
 			for (int i = 0; i < 600 && !Hero.Instance.IsDead(); i++)
@@ -81,6 +82,8 @@ public class JobTests
 			Assert.Equal(1, Game.GetGemCount(id));
 			p.DieInRun();
 			Assert.Equal(before + 1, User.Instance.GetGemCount(id));
+			p.Do("click shareMenuButton", "wait 1");
+			Assert.Contains(Engine.AllObjects(), o => o.name == "gemCountPrefab" && o.activeInHierarchy && o.GetComponent<tk2dTextMesh>().text == "+1");
 		}
 	}
 
@@ -97,11 +100,14 @@ public class JobTests
 			int cooltime = PlayerManager.Instance.GetDataByID(id).GetCooltime(1);
 			p.SurviveSlams(cooltime - 1);
 			Assert.Equal(-1, Hero.Instance.GetActiveSkill());
-			Assert.Equal(cooltime - 1, Game.GetCoolCount());
+			Assert.Equal(cooltime - 1, Engine.AllObjects().Count(o => o.activeInHierarchy && o.GetComponent<tk2dSprite>()
+				&& o.GetComponent<tk2dSprite>().CurrentSprite.name == "ui_skill_cooltime_0"));
 			p.SurviveSlams(1);
 			Assert.Equal(id + 1, Hero.Instance.GetActiveSkill());
 			Assert.Equal(0, Game.GetCoolCount());
 			Assert.Equal(id == 11 || id == 14 || id == 15, IngameUI.Instance.skillButton.activeSelf);
+			p.Do("wait 0.1");
+			Assert.Equal(id + 1 != 5 && id + 1 != 6 && id + 1 != 7, Hero.Instance.skillRemainText.gameObject.activeSelf);
 		}
 	}
 
@@ -113,6 +119,7 @@ public class JobTests
 			p.StartRun();
 			p.Do("click pauseButton");
 			Assert.Equal(0, Time.timeScale);
+			Assert.False(Game.gameObject.GetComponents<AudioSource>()[0].isPlaying);
 			float x = Hero.Instance.transform.position.x;
 			p.Do("touch rightButton 0.5");
 			Assert.Equal(x, Hero.Instance.transform.position.x);
@@ -328,7 +335,9 @@ public class JobTests
 	{
 		using (Play p = new Play())
 		{
-			p.ToResult();
+			p.DieInRun();
+			p.Do("key escape", "wait 1");
+			Assert.Equal(GameController.STATE.ST_RESULT, Game.GetState());
 			p.Do("click playerButton 2");
 			Assert.NotNull(Active("BUYPOPUP"));
 			p.Do("key escape");

@@ -210,6 +210,29 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void Hero_TheFlightFliesWhileRightIsHeldAndTheTeleportLeapsAheadAndEnds()
+	{
+		using (Play p = new Play())
+		{
+			p.StartRun();
+			p.Do("wait 0.5");
+			float x = Hero.Instance.transform.position.x;
+			Game.StartSkill(PlayerData.SKILL_FLY);
+			p.Do("wait 0.5");
+			Assert.Equal(x, Hero.Instance.transform.position.x);
+			p.Do("touch rightButton 1");
+			Assert.True(Hero.Instance.transform.position.x > x + 1);
+			Game.EndSkill(PlayerData.SKILL_FLY);
+			p.Do("wait 1");
+			x = Hero.Instance.transform.position.x;
+			Game.StartSkill(PlayerData.SKILL_3D);
+			p.Do("wait 2");
+			Assert.True(Hero.Instance.transform.position.x > x + 2);
+			Assert.Equal(-1, Hero.Instance.GetActiveSkill());
+		}
+	}
+
+	[Fact]
 	public void Hero_TheZombieSkillRevivesACrushedHero()
 	{
 		using (Play p = new Play())
