@@ -3,21 +3,10 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class JobTests
 {
-	static GameController Game => GameController.Instance;
-
-	static tk2dTextMesh Text(string name)
-	{
-		return Engine.AllObjects().First(o => o.name == name && o.activeInHierarchy).GetComponent<tk2dTextMesh>();
-	}
-
-	static GameObject Active(string name)
-	{
-		return Engine.AllObjects().FirstOrDefault(o => o.name == name && o.activeInHierarchy);
-	}
-
 	[Fact]
 	public void Job01_Start_TitleBlinksTouchToStartWhileTheCameraDrifts()
 	{

@@ -2,11 +2,10 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class MapTests
 {
-	static GameController Game => GameController.Instance;
-
 	static Rock[] Rocks()
 	{
 		return Engine.AllObjects().Select(o => o.GetComponent<Rock>()).Where(r => r && r.gameObject.activeInHierarchy).ToArray();

@@ -57,6 +57,16 @@ public class Play : IDisposable
 
 	public static GameController Game => GameController.Instance;
 
+	public static GameObject Active(string name)
+	{
+		return Engine.AllObjects().FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+	}
+
+	public static tk2dTextMesh Text(string name)
+	{
+		return Active(name).GetComponent<tk2dTextMesh>();
+	}
+
 	/// <summary>From the title through the tutorial into a run.</summary>
 	public void StartRun()
 	{

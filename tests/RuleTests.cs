@@ -2,21 +2,10 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class RuleTests
 {
-	static GameController Game => GameController.Instance;
-
-	static GameObject Active(string name)
-	{
-		return Engine.AllObjects().FirstOrDefault(o => o.name == name && o.activeInHierarchy);
-	}
-
-	static string Text(string name)
-	{
-		return Active(name).GetComponent<tk2dTextMesh>().text;
-	}
-
 	[Fact]
 	public void User_SkusUnlockOnlyValidCharactersAndUpgradesFollowLevelGemsAndCash()
 	{
@@ -173,14 +162,14 @@ public class RuleTests
 			p.ToResult();
 			PlayerData data = PlayerManager.Instance.GetDataByID(2);
 			p.Do("click playerButton 3");
-			Assert.Equal(data.GetLevelupGems(0).ToString(), Text("gem2TextObject"));
-			Assert.Equal(Lang.Instance.Get("level") + " 1", Text("lvObject"));
+			Assert.Equal(data.GetLevelupGems(0).ToString(), Text("gem2TextObject").text);
+			Assert.Equal(Lang.Instance.Get("level") + " 1", Text("lvObject").text);
 			Assert.Null(Active("lvupObject"));
 			Assert.Equal(0.5f, Active("buyButton").GetComponent<tk2dSprite>().color.r);
 			User.Instance.SetPlayerLevel(2, 3);
 			p.Do("click closeButton", "click playerButton 3", "click playerButton 3");
-			Assert.Equal("4", Text("lvupObject"));
-			Assert.Equal(data.GetCooltime(4).ToString(), Text("lvupDetailObject"));
+			Assert.Equal("4", Text("lvupObject").text);
+			Assert.Equal(data.GetCooltime(4).ToString(), Text("lvupDetailObject").text);
 			Assert.Equal("popup_upgrade", Active("buyButton").GetComponent<tk2dSprite>().CurrentSprite.name);
 			User.Instance.SetPlayerLevel(2, 7);
 			p.Do("click closeButton", "click playerButton 3", "click playerButton 3");
