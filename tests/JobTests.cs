@@ -69,6 +69,8 @@ public class JobTests
 			gem.transform.position = Hero.Instance.transform.position + new Vector3(0, 0.4f, 0);
 			p.Do("wait 0.1");
 			Assert.Equal(1, Game.GetGemCount(id));
+			p.Do("wait 0.5");
+			Assert.False(gem.IsActive());
 			p.DieInRun();
 			Assert.Equal(before + 1, User.Instance.GetGemCount(id));
 			p.Do("click shareMenuButton", "wait 1");
