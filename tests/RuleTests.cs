@@ -148,6 +148,7 @@ public class RuleTests
 				if (run == 1)
 				{
 					Assert.Equal("ad_templar", Active("gameLink").GetComponent<tk2dSprite>().CurrentSprite.name);
+					Assert.Contains("OpenURL market://", p.Do("click gameLink"));
 				}
 				p.Do("click playButton", "wait 1");
 			}
