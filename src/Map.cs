@@ -954,7 +954,7 @@ public class Map : MonoBehaviour {
 	
 	void GemOn(Column column, float dy) {
 		if (column != null) {
-			SpawnGem(GemOwner(), column.Center, column.FloorY + dy);
+			GemAt(column.Center, dy);
 		}
 	}
 	
