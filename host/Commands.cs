@@ -140,18 +140,32 @@ public class Commands
 		return !Engine.QuitRequested;
 	}
 
-	// What the screen shows: every text and sprite active in the hierarchy, then the GUI labels.
+	// What the screen shows and plays: every text, rock (the rectangle of its mesh), animated sprite
+	// (by its clip), sprite and playing sound active in the hierarchy, then the GUI labels.
 	void Show()
 	{
 		foreach (GameObject o in Engine.AllObjects())
 		{
 			if (!o.activeInHierarchy) continue;
+			foreach (AudioSource a in o.GetComponents<AudioSource>())
+				if (a.isPlaying) output.WriteLine("sound " + a.clip.name);
 			Renderer r = o.GetComponent<Renderer>();
 			if (r && !r.enabled) continue;
 			tk2dTextMesh text = o.GetComponent<tk2dTextMesh>();
 			if (text && !string.IsNullOrEmpty(text.text)) output.WriteLine("text \"" + text.text + "\" at " + Pos(o));
+			Rock rock = o.GetComponent<Rock>();
+			if (rock)
+			{
+				Bounds b = o.GetComponent<MeshFilter>().sharedMesh.bounds;
+				Vector3 lo = o.transform.position + b.center - b.size * 0.5f, hi = lo + b.size;
+				output.WriteLine(string.Format(CultureInfo.InvariantCulture, "rock {0} x {1:0.0}..{2:0.0} y {3:0.0}..{4:0.0}",
+					rock.IsUp() ? "ceiling" : "floor", lo.x, hi.x, lo.y, hi.y));
+			}
+			tk2dSpriteAnimator anim = o.GetComponent<tk2dSpriteAnimator>();
 			tk2dSprite sprite = o.GetComponent<tk2dSprite>();
-			if (sprite && sprite.CurrentSprite != null && !string.IsNullOrEmpty(sprite.CurrentSprite.name))
+			if (anim && anim.CurrentClip != null)
+				output.WriteLine("anim " + anim.CurrentClip.name + " at " + Pos(o));
+			else if (sprite && sprite.CurrentSprite != null && !string.IsNullOrEmpty(sprite.CurrentSprite.name))
 				output.WriteLine("sprite " + sprite.CurrentSprite.name + " at " + Pos(o));
 		}
 		foreach (string label in new List<string>(GUI.Labels))

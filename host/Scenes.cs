@@ -178,9 +178,8 @@ public static class Scenes
 		rm.optionButton = Button("optionButton", result, 5.6f, -2.8f, g, "OnOptionClick", "result_06");
 
 		GameObject gift = Obj("giftLink", result, 5, 2.8f);
-		Click(gift, result, "OnGiftClick");
 		GiftBox box = gift.AddComponent<GiftBox>();
-		box.giftSprite = Sprite("giftSprite", gift, 0, 0, "result_gift").gameObject;
+		box.giftSprite = Button("giftSprite", gift, 0, 0, result, "OnGiftClick", "result_gift");
 		box.countText = Text("countText", gift, 0.4f, 0, "");
 		box.gemAnim = Anim("gemAnim", gift, -0.3f, 0, "gemAnimation");
 		box.fxAnim = Anim("fxAnim", gift, 0, 0, "puffAnimation");
@@ -188,9 +187,8 @@ public static class Scenes
 		rm.gameLinkSprite = Sprite("gameLink", result, 5, 2.8f, "ad_tapspace");
 		Click(rm.gameLinkSprite.gameObject, result, "OnResultGameLink");
 		GameObject ads = Obj("adsLink", result, 5, 2.8f);
-		Click(ads, result, "OnAdsClick");
 		AdsButton adsButton = ads.AddComponent<AdsButton>();
-		adsButton.adsSprite = Sprite("adsSprite", ads, 0, 0, "result_ads").gameObject;
+		adsButton.adsSprite = Button("adsSprite", ads, 0, 0, result, "OnAdsClick", "result_ads");
 		adsButton.gemAnim1 = Anim("gemAnim1", ads, -0.8f, 0, "gemAnimation");
 		adsButton.countText1 = Text("countText1", ads, -0.3f, 0, "");
 		adsButton.gemAnim2 = Anim("gemAnim2", ads, 0.3f, 0, "gemAnimation");

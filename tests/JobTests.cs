@@ -43,6 +43,9 @@ public class JobTests
 			p.StartRun();
 			p.Do("touch rightButton 0.5");
 			Assert.True(Hero.Instance.transform.position.x > 2);
+			string shown = p.Do("show");
+			Assert.Contains("rock ceiling x ", shown);
+			Assert.Contains("rock floor x ", shown);
 			Assert.Equal(Game.GetDistance().ToString(), Text("meterObject").text);
 			Assert.True(Play.Hole().effectObject.activeSelf);
 			p.SurviveSlams(2);
@@ -66,6 +69,7 @@ public class JobTests
 			Gem gem = Engine.AllObjects().Select(o => o.GetComponent<Gem>()).First(g => g && g.IsActive());
 			int id = gem.GetID();
 			int before = User.Instance.GetGemCount(id);
+			Assert.Contains("anim gem" + PlayerManager.Instance.GetDataByID(id).gemId + "Clip at ", p.Do("show"));
 			gem.transform.position = Hero.Instance.transform.position + new Vector3(0, 0.4f, 0);
 			p.Do("wait 0.1");
 			Assert.Equal(1, Game.GetGemCount(id));
@@ -108,14 +112,18 @@ public class JobTests
 		using (Play p = new Play())
 		{
 			p.StartRun();
+			AudioSource music = Game.gameObject.GetComponents<AudioSource>()[0];
 			p.Do("click pauseButton");
 			Assert.Equal(0, Time.timeScale);
-			Assert.False(Game.gameObject.GetComponents<AudioSource>()[0].isPlaying);
-			float x = Hero.Instance.transform.position.x;
+			Assert.False(music.isPlaying);
+			float x = Hero.Instance.transform.position.x, at = music.time;
 			p.Do("touch rightButton 0.5");
 			Assert.Equal(x, Hero.Instance.transform.position.x);
 			p.Do("click resumeButton");
 			Assert.Equal(1, Time.timeScale);
+			Assert.True(music.isPlaying);
+			Assert.InRange(music.time, at, at + 0.05f);
+			Assert.Contains("sound bgm", p.Do("show"));
 			p.Do("background");
 			Assert.Equal(0, Time.timeScale);
 			p.Do("key escape");
@@ -201,14 +209,24 @@ public class JobTests
 		{
 			p.ToResult();
 			int before = Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount);
-			p.Do("click giftLink");
+			p.Do("click giftSprite");
+			Assert.Equal(before + 5, Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount));
+			Assert.Contains("no active button giftSprite", p.Do("click giftSprite"));
 			Assert.Equal(before + 5, Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount));
 			User.Instance.linkIdx = 2;
 			p.Do("click playButton", "wait 1");
 			p.ToResult();
 			int[] gems = Enumerable.Range(0, 16).Select(User.Instance.GetGemCount).ToArray();
-			p.Do("click adsLink");
+			p.Do("click adsSprite");
 			Assert.Equal(2, Enumerable.Range(0, 16).Count(i => User.Instance.GetGemCount(i) == gems[i] + 20));
+			Assert.Contains("no active button adsSprite", p.Do("click adsSprite"));
+			Assert.Equal(gems.Sum() + 40, Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount));
+			User.Instance.linkIdx = 0;
+			p.Do("click playButton", "wait 1");
+			p.ToResult();
+			before = Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount);
+			p.Do("click giftSprite");
+			Assert.Equal(before + 5, Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount));
 			User.Instance.linkIdx = 3;
 			p.Do("click playButton", "wait 1");
 			p.ToResult();
@@ -353,7 +371,7 @@ public class JobTests
 		{
 			p.DieInRun();
 			Assert.Contains("Android LogEvent_CH " + Game.GetDistance() + " 0 0", p.Log);
-			p.Do("click fbButton", "click shareMenuButton", "wait 1", "click giftLink");
+			p.Do("click fbButton", "click shareMenuButton", "wait 1", "click giftSprite");
 			User.Instance.AddGem(1, 100);
 			p.Do("click playerButton 2", "click buyButton");
 			foreach (string e in new[] { "share_fb", "giftlink_0", "giftlink", "upgrade: id1 1" })

@@ -123,7 +123,7 @@ public class RuleTests
 			p.Start();
 			p.ToResult();
 			int before = User.Instance.GetGemCount(8);
-			p.Do("click giftLink");
+			p.Do("click giftSprite");
 			Assert.Equal(before + GameConfig.GIFT_GEM_COUNT, User.Instance.GetGemCount(8));
 		}
 	}

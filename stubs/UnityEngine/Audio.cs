@@ -8,11 +8,19 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
+		float held;      // the playback time at startFrame
+		int startFrame;
 		public AudioClip clip { get; set; }
-		public float time { get; set; }
+		// Playback time: runs on with the frames (0.02 s each, whatever the time scale) while playing;
+		// Play and Pause set it to where it is now, so Pause holds it and Play goes on from there.
+		public float time
+		{
+			get => isPlaying ? held + (Time.frameCount - startFrame) * 0.02f : held;
+			set { held = value; startFrame = Time.frameCount; }
+		}
 		public bool isPlaying { get; private set; }
-		public void Play() => isPlaying = true;
-		public void Pause() => isPlaying = false;
+		public void Play() { time = time; isPlaying = true; }
+		public void Pause() { time = time; isPlaying = false; }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
