@@ -207,12 +207,13 @@ public class JobTests
 	{
 		using (Play p = new Play())
 		{
+			int Total() => Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount);
 			p.ToResult();
-			int before = Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount);
+			int before = Total();
 			p.Do("click giftSprite");
-			Assert.Equal(before + 5, Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount));
+			Assert.Equal(before + 5, Total());
 			Assert.Contains("no active button giftSprite", p.Do("click giftSprite"));
-			Assert.Equal(before + 5, Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount));
+			Assert.Equal(before + 5, Total());
 			User.Instance.linkIdx = 2;
 			p.Do("click playButton", "wait 1");
 			p.ToResult();
@@ -220,13 +221,13 @@ public class JobTests
 			p.Do("click adsSprite");
 			Assert.Equal(2, Enumerable.Range(0, 16).Count(i => User.Instance.GetGemCount(i) == gems[i] + 20));
 			Assert.Contains("no active button adsSprite", p.Do("click adsSprite"));
-			Assert.Equal(gems.Sum() + 40, Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount));
+			Assert.Equal(gems.Sum() + 40, Total());
 			User.Instance.linkIdx = 0;
 			p.Do("click playButton", "wait 1");
 			p.ToResult();
-			before = Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount);
+			before = Total();
 			p.Do("click giftSprite");
-			Assert.Equal(before + 5, Enumerable.Range(0, 16).Sum(User.Instance.GetGemCount));
+			Assert.Equal(before + 5, Total());
 			User.Instance.linkIdx = 3;
 			p.Do("click playButton", "wait 1");
 			p.ToResult();
