@@ -28,7 +28,7 @@ public class Bird : MonoBehaviour {
 
     private void UpdateDirection() {
         velX = Random.Range(-6f, -3f);
-        velY = velYs[Random.Range(0, velYs.Length - 1)];
+        velY = velYs[Random.Range(0, velYs.Length)];
         updateTime = Random.Range(1f, 3f);
     }
 

@@ -10,7 +10,7 @@ public class Button : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         Vector3 pos = Camera.main.WorldToScreenPoint(this.transform.position);
-        position = new Rect(pos.x, pos.y, 10f, 10f);
+        position = new Rect(pos.x, Screen.height - pos.y, 10f, 10f);
     }
 	
 	// Update is called once per frame

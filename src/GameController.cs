@@ -1652,8 +1652,8 @@ public class GameController : MonoBehaviour
 		int clipWidth = Screen.height * 2 / 3;
 		int clipHeight = clipWidth;
 		// The clip is a square whose side is two thirds of the screen height, centred one world
-		// unit above the hero; on a 1280x800 screen the side is 533 px. Only the bottom edge is
-		// clamped, so clipX can go negative or the clip can run past the right or top edge.
+		// unit above the hero; on a 1280x800 screen the side is 533 px. It is clamped to stay
+		// inside the screen.
 		Vector3 heroPos = Camera.main.WorldToScreenPoint(Hero.Instance.transform.position + new Vector3(0, 1.0f, 0));
 		int clipX = (int)(heroPos.x - clipWidth / 2);
 		int clipY = (int)(heroPos.y - clipHeight / 2);
@@ -1661,6 +1661,11 @@ public class GameController : MonoBehaviour
 		{
 			clipY = 0;
 		}
+		if (clipY > resHeight - clipHeight)
+		{
+			clipY = resHeight - clipHeight;
+		}
+		clipX = Mathf.Clamp(clipX, 0, resWidth - clipWidth);
 		// The camera renders once into rt, and ReadPixels reads from whatever RenderTexture is
 		// active. Both targets are reset to null afterwards so later frames draw to the screen
 		// again.

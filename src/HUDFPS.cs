@@ -16,6 +16,8 @@ public class HUDFPS : MonoBehaviour
 
    void Update()
    {
+      // A paused frame (timeScale 0) has no frame time to measure.
+      if( Time.deltaTime == 0 ) return;
       timeleft -= Time.deltaTime;
       // Sums instantaneous frame rates scaled by timeScale; the displayed value is their mean over
       // the interval, e.g. 30 frames summing 1800 gives 60.

@@ -707,7 +707,8 @@ public class Hero : MonoBehaviour
 				else if(activeSkillID == 14)
 				{
 					
-					DoHulk();
+					if(!isSkillClip)
+						DoHulk();
 				}
 			}
 		}

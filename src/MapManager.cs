@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 public class MapData
 {
@@ -79,10 +80,10 @@ public class MapManager
 				for (int i = 1; i < size; i++) {
 					MapData data = new MapData();
 					data.phase = int.Parse(grid[0, i]);
-					data.downVelY = float.Parse(grid[1, i]);
-					data.upStopDuration = float.Parse(grid[2, i]);
-					data.upShakeDuration = float.Parse(grid[3, i]);
-					data.downStopDuration = float.Parse(grid[4, i]);
+					data.downVelY = float.Parse(grid[1, i], CultureInfo.InvariantCulture);
+					data.upStopDuration = float.Parse(grid[2, i], CultureInfo.InvariantCulture);
+					data.upShakeDuration = float.Parse(grid[3, i], CultureInfo.InvariantCulture);
+					data.downStopDuration = float.Parse(grid[4, i], CultureInfo.InvariantCulture);
 					data.holeHalfPercent = int.Parse(grid[5, i]);
 					data.holeLeftPercent = int.Parse(grid[6, i]);
 					data.holeOutPercent = int.Parse(grid[7, i]);

@@ -189,7 +189,8 @@ public class PlayerButton : MonoBehaviour {
 			this.gemAnim.gameObject.SetActive(true);
 			this.gemCountText.gameObject.SetActive(true);
 			// Counts from +0 up to the earlier gained amount plus the new gems.
-			StartCoroutine(ShowGem(this.curCount + count));
+			this.curCount += count;
+			StartCoroutine(ShowGem(this.curCount));
 		}
 	}
 }
@@ -225,11 +226,12 @@ public class PlayerPanel : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Arrow effects blink by toggling their renderer every 0.5 s on a shared timer.
-		if(this.leftArrowFx.gameObject.activeSelf && Time.time > nextUpdate) {
+		bool blink = Time.time > nextUpdate;
+		if(this.leftArrowFx.gameObject.activeSelf && blink) {
 			this.leftArrowFx.gameObject.GetComponent<Renderer>().enabled = !this.leftArrowFx.gameObject.GetComponent<Renderer>().enabled;
 			this.nextUpdate = Time.time + 0.5f;
 		}
-		if(this.rightArrowFx.gameObject.activeSelf && Time.time > nextUpdate) {
+		if(this.rightArrowFx.gameObject.activeSelf && blink) {
 			this.rightArrowFx.gameObject.GetComponent<Renderer>().enabled = !this.rightArrowFx.gameObject.GetComponent<Renderer>().enabled;
 			this.nextUpdate = Time.time + 0.5f;
 		}

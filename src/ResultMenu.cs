@@ -104,6 +104,7 @@ public class ResultMenu : MonoBehaviour {
 	/// uniformly.
 	/// </summary>
 	private int PickGem() {
+		InitGemRandom();
 		if (gemBasketSize > 0) {
 			int	gemID = gemRandomBasket[UnityEngine.Random.Range(0, gemBasketSize)];
 			return gemID;
@@ -199,6 +200,10 @@ public class ResultMenu : MonoBehaviour {
 		if (Advertisement.IsReady("rewardedVideoZone")) {
 			Advertisement.Show("rewardedVideoZone", new ShowOptions {
 				resultCallback = result => {
+					// Only a video watched to the end is rewarded.
+					if (result != UnityEngine.Advertisements.ShowResult.Finished) {
+						return;
+					}
 					GameController.Instance.PlaySound(AudioManager.Instance.gift, 1f);
 					
 					int gem1 = PickGem();

@@ -46,7 +46,9 @@ public class SocialShare : MonoBehaviour {
             // it.
             GameController.Instance.screenShot.Apply();
             // The sprite covers the whole screenshot with a centred pivot. A new sprite is made on
-            // every Show call.
+            // every Show call, and the last one is destroyed.
+            if (shotSprite != null)
+                Destroy(shotSprite);
             shotSprite = Sprite.Create(GameController.Instance.screenShot,
                 new Rect(0, 0, GameController.Instance.screenShot.width, GameController.Instance.screenShot.height),
                 new Vector2(0.5f, 0.5f));

@@ -1,7 +1,9 @@
 // One test a job of shared/jobs.md, each through the scenes the host builds.
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using Xunit;
 using static Play;
 
@@ -218,6 +220,10 @@ public class JobTests
 			p.Do("click playButton", "wait 1");
 			p.ToResult();
 			int[] gems = Enumerable.Range(0, 16).Select(User.Instance.GetGemCount).ToArray();
+			Advertisement.ResultForTests = ShowResult.Skipped;
+			p.Do("click adsSprite");
+			Assert.Equal(gems.Sum(), Total());
+			Advertisement.ResultForTests = ShowResult.Finished;
 			p.Do("click adsSprite");
 			Assert.Equal(2, Enumerable.Range(0, 16).Count(i => User.Instance.GetGemCount(i) == gems[i] + 20));
 			Assert.Contains("no active button adsSprite", p.Do("click adsSprite"));
@@ -390,6 +396,19 @@ public class JobTests
 			Assert.Equal(16, Enumerable.Range(0, 16).Count(i => PlayerManager.Instance.GetDataByID(i).GetSkillID() == i + 1));
 			Assert.NotNull(MapManager.Instance.GetData(0).gemData);
 			Assert.False(Engine.QuitRequested);
+			float[] Phases() => Enumerable.Range(0, 40).Select(MapManager.Instance.GetData).SelectMany(d => new[] { d.downVelY, d.upStopDuration, d.upShakeDuration, d.downStopDuration }).ToArray();
+			float[] phases = Phases();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				p.Start();
+				Assert.Equal(phases, Phases());
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 			Commands.Start();
 			Resources.Register("map", new TextAsset("not the map"));
 			Engine.Frame();

@@ -22,6 +22,7 @@ public class Play : IDisposable
 		Console.SetOut(log);
 		Console.SetError(errors);
 		AndroidJavaObject.PaysForTests = false;
+		UnityEngine.Advertisements.Advertisement.ResultForTests = UnityEngine.Advertisements.ShowResult.Finished;
 		AndroidJavaObject.Owned.Clear();
 		Start(with);
 	}

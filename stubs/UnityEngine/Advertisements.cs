@@ -1,5 +1,5 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements): a rewarded video is always ready; showing it
-// logs and reports it as watched to the end.
+// logs and reports it as watched to the end, or as ResultForTests when a test sets that.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -13,6 +13,8 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
+		public static ShowResult ResultForTests = ShowResult.Finished;
+
 		public static bool isSupported { get { return true; } }
 
 		public static void Initialize(string appId, bool testMode)
@@ -26,7 +28,7 @@ namespace UnityEngine.Advertisements
 		{
 			Debug.Log("Advertisement.Show " + zoneId);
 			if (options != null && options.resultCallback != null)
-				options.resultCallback(ShowResult.Finished);
+				options.resultCallback(ResultForTests);
 		}
 	}
 }
