@@ -511,15 +511,15 @@ public class GameController : MonoBehaviour
 					}
 					// Order matters here. StartSkillPreMap changes the pattern or theme before
 					// MakeRocks builds the next rocks, and StartSkill runs after them so it can
-					// act on rocks that already exist, for example GetCollideRock for skill 8.
+					// act on rocks that already exist, for example GetCollideRock for the fly skill.
 					if (skillStart)
 					{
 						StartSkillPreMap (skillID);
 					}
-					// On the slam that starts a skill, and always while skillID is 13, the theme
+					// On the slam that starts a skill, and always while skillID is the ice skill, the theme
 					// is not advanced by slamCount, so the theme loaded for the skill is not
 					// overwritten.
-					if (!skillStart && skillID != 13)
+					if (!skillStart && skillID != PlayerData.SKILL_ICE)
 					{
 						map.UpdateTheme (slamCount);
 					}
@@ -546,18 +546,18 @@ public class GameController : MonoBehaviour
 		int skillID = player.GetActiveSkill ();
 		if (skillID != -1)
 		{
-			// Skills 5 and 6 are never timed out here, and skillDuration is not counted down for
+			// The 3D and rebirth skills are never timed out here, and skillDuration is not counted down for
 			// them.
-			if (skillID == 6 || skillID == 5)
+			if (skillID == PlayerData.SKILL_REBIRTH || skillID == PlayerData.SKILL_3D)
 			{
 				//no timeout
 			}
 			else
 			{
 				skillDuration -= Time.deltaTime;
-				// Skill 7 still counts down its duration, but player.UpdateSkill is not called for
+				// The gem skill still counts down its duration, but player.UpdateSkill is not called for
 				// it.
-				if (skillID != 7)
+				if (skillID != PlayerData.SKILL_GEM)
 				{
 					
 					player.UpdateSkill ();
@@ -574,36 +574,36 @@ public class GameController : MonoBehaviour
 	{
 		switch (skillID)
 		{
-		case 7:
+		case PlayerData.SKILL_GEM:
 			break;
-		case 2://shield
+		case PlayerData.SKILL_SHIELD:
 			break;
-		case 3://magnet
+		case PlayerData.SKILL_HINT:
 			break;
-		case 5://flight
+		case PlayerData.SKILL_3D:
 			break;
-		case 4://gap up
+		case PlayerData.SKILL_SPEED:
 			map.SetPatternID (3);
 			break;
-		case 9://gap down
+		case PlayerData.SKILL_SPEED2:
 			map.SetPatternID (3);
 			break;
-		case 1://theme
+		case PlayerData.SKILL_STOP:
 			break;
-		case 13:
+		case PlayerData.SKILL_ICE:
 			map.LoadTheme (-1, 4);
 			map.LoadParticles (4);
 			break;
-		case 6://slow
+		case PlayerData.SKILL_REBIRTH:
 			break;
-		case 8://wallbreak
+		case PlayerData.SKILL_FLY:
 			break;
-		case 11:
+		case PlayerData.SKILL_TRANS:
 			break;
-		case 12:
+		case PlayerData.SKILL_HAMMER:
 			break;
 
-		case 14:
+		case PlayerData.SKILL_HULK:
 			break;
 		}
 	}
@@ -623,19 +623,19 @@ public class GameController : MonoBehaviour
 		isScreenShotDirty = true;
 		switch (skillID)
 		{
-		case 7://slow time
+		case PlayerData.SKILL_GEM:
 			skillDuration = 1;
 			Invoke ("DoCapture", 0.5f);
 			break;
-		case 2://shield
+		case PlayerData.SKILL_SHIELD:
 			Invoke ("DoCapture", 0.5f);
 			skillDuration = skillValue;
 			break;
-		case 3://magnet
+		case PlayerData.SKILL_HINT:
 			Invoke ("DoCapture", 0.5f);
 			skillDuration = skillValue;
 			break;
-		case 5://flight
+		case PlayerData.SKILL_3D:
 			Invoke ("DoCapture", 0.5f);
 			skillDuration = skillValue;
 			// The map's extra stop time is the skill duration plus 2 seconds. For skillValue 5 the
@@ -644,56 +644,56 @@ public class GameController : MonoBehaviour
 			map.SetExtraStopDuration (skillDuration + 2);
 			map.SetFollowGem (true);
 			break;
-		case 4://gap up
+		case PlayerData.SKILL_SPEED:
 			skillDuration = skillValue;
 			Invoke ("DoCapture", 1f);
 			map.SetExtraStopDuration (skillDuration + 2);
 			break;
-		case 9://gap down
+		case PlayerData.SKILL_SPEED2:
 			skillDuration = skillValue;
 			Invoke ("DoCapture", 1f);
 			map.SetExtraStopDuration (skillDuration + 2);
 			break;
-		case 1://theme: effect time:
+		case PlayerData.SKILL_STOP:
 			skillDuration = skillValue;
 			Invoke ("DoCapture", 2f);
 			map.SetExtraStopDuration (skillDuration + 2);
 			break;
-		case 13://glow theme:
+		case PlayerData.SKILL_ICE:
 			skillDuration = skillValue;
 			Invoke ("DoCapture", 2f);
 			map.SetExtraStopDuration (skillDuration + 2);
 			break;
-		case 6://slow:
-			// Skill 6 leaves skillDuration as it was, which is fine because UpdateSkill never
-			// times skill 6 out.
+		case PlayerData.SKILL_REBIRTH:
+			// The rebirth skill leaves skillDuration as it was, which is fine because UpdateSkill
+			// never times it out.
 			Invoke ("DoCapture", 1f);
 			break;
-		case 8://wall break
+		case PlayerData.SKILL_FLY:
 			Invoke ("DoCapture", 2f);
 			skillDuration = skillValue;
 			player.UpdateFlyTarget(map.GetCollideRock(false));
 			map.SetExtraStopDuration (skillDuration + 2);
 			map.SetFollowGem (true);
 			break;
-		case 10://instant
+		case PlayerData.SKILL_SLOW:
 			skillDuration = skillValue;
 			break;
-		case 11:
+		case PlayerData.SKILL_TRANS:
 			skillDuration = skillValue;
 			break;
-		case 12:
-			skillDuration = skillValue;
-			IngameUI.Instance.SetSkillEnable (true);
-			break;
-		case 14:
-			skillDuration = skillValue;
-			break;
-		case 15:
+		case PlayerData.SKILL_HAMMER:
 			skillDuration = skillValue;
 			IngameUI.Instance.SetSkillEnable (true);
 			break;
-		case 16:
+		case PlayerData.SKILL_HULK:
+			skillDuration = skillValue;
+			break;
+		case PlayerData.SKILL_SOCCER:
+			skillDuration = skillValue;
+			IngameUI.Instance.SetSkillEnable (true);
+			break;
+		case PlayerData.SKILL_ROBOT:
 			skillDuration = skillValue;
 			IngameUI.Instance.SetSkillEnable (true);
 			break;
@@ -712,66 +712,66 @@ public class GameController : MonoBehaviour
 		
 		switch (skillID)
 		{
-		case 2://shield
+		case PlayerData.SKILL_SHIELD:
 			break;
-		case 3://magnet
+		case PlayerData.SKILL_HINT:
 			elapseTime = 0;
 			break;
-		case 5://flight
+		case PlayerData.SKILL_3D:
 			map.SetExtraStopDuration (0);
 			elapseTime = 0;
 			map.SetFollowGem (false);
 			break;
-		case 4://gap up
+		case PlayerData.SKILL_SPEED:
 			map.SetExtraStopDuration (0);
 			elapseTime = 0;
 			map.SetPatternID (0);
 			break;
-		case 9://gap down
+		case PlayerData.SKILL_SPEED2:
 			map.SetExtraStopDuration (0);
 			elapseTime = 0;
 			map.SetPatternID (0);
 			break;
-		case 1://theme
+		case PlayerData.SKILL_STOP:
 			map.SetExtraStopDuration (0);
 			elapseTime = 0;
 			break;
-		case 13://invert theme
+		case PlayerData.SKILL_ICE:
 			map.SetExtraStopDuration (0);
 			// The theme tied to the slam count is reapplied to the map and its rocks, replacing
-			// the one loaded for skill 13.
+			// the one loaded for the ice skill.
 			map.UpdateTheme (slamCount);
 			map.UpdateRockTheme ();
 			elapseTime = 0;
 			break;
-		case 6://slow
+		case PlayerData.SKILL_REBIRTH:
 			map.SetExtraStopDuration (0);
 			elapseTime = 0;
 			Util.d("extra 0");
 			break;
-		case 8://wall break
+		case PlayerData.SKILL_FLY:
 			map.SetExtraStopDuration (0);
 			elapseTime = 0;
 			map.SetFollowGem (false);
 			break;
-		case 10://chance2
+		case PlayerData.SKILL_SLOW:
 			elapseTime = 0;
 			break;
-		case 11://chainUp
+		case PlayerData.SKILL_TRANS:
 			elapseTime = 0;
 			break;
-		case 12://refresh
+		case PlayerData.SKILL_HAMMER:
 			IngameUI.Instance.SetSkillEnable (false);
 			elapseTime = 0;
 			break;
-		case 14://bottom
+		case PlayerData.SKILL_HULK:
 			elapseTime = 0;
 			break;
-		case 15://activeTime
+		case PlayerData.SKILL_SOCCER:
 			IngameUI.Instance.SetSkillEnable (false);
 			elapseTime = 0;
 			break;
-		case 16://fhover
+		case PlayerData.SKILL_ROBOT:
 			IngameUI.Instance.SetSkillEnable (false);
 			elapseTime = 0;
 			break;

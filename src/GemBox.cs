@@ -69,9 +69,9 @@ public class GemBox : MonoBehaviour {
 
 
       int skillID = Hero.Instance.GetActiveSkill();
-      // The box breaks by itself only while skill 8 or 5 is active, once the hero passes its x
+      // The box breaks by itself only while the fly or 3D skill is active, once the hero passes its x
       // position.
-      if (skillID == 8 || skillID == 5)
+      if (skillID == PlayerData.SKILL_FLY || skillID == PlayerData.SKILL_3D)
       {
          if (Hero.Instance.GetX() > transform.position.x)
             Hit();

@@ -109,8 +109,8 @@ public class Hero : MonoBehaviour
 		BoxCollider2D collider  = gameObject.GetComponent<BoxCollider2D>();
 		collider.size = new Vector2(data.width, data.height);
 		float adder = 0;
-		// With skill 13 the collider and all ground probes are lowered by 0.04.
-		if(data.GetSkillID() == 13)
+		// With the ice skill the collider and all ground probes are lowered by 0.04.
+		if(data.GetSkillID() == PlayerData.SKILL_ICE)
 		{
 			adder = 0.04f;
 		}
@@ -165,7 +165,7 @@ public class Hero : MonoBehaviour
 		Debug.Log("LoadPlayer " + isLoad);
 		switch(data.GetSkillID())
 		{
-		case 1:
+		case PlayerData.SKILL_STOP:
 			if(isLoad)
 			{
 				skillBGPrefab = Resources.Load("skill0BG") as GameObject;
@@ -183,16 +183,16 @@ public class Hero : MonoBehaviour
 			}
 			break;
 			
-		case 13:
+		case PlayerData.SKILL_ICE:
 			break;
 			
-		case 15:
+		case PlayerData.SKILL_SOCCER:
 			ballTf = GameController.Instance.ballAnim.gameObject.transform;
 			GameController.Instance.ballAnim.Play(GameController.Instance.ballAnim.GetClipByName("ballClip"));
 			ballTf.gameObject.SetActive(isLoad);
 			break;
 			
-		case 16:
+		case PlayerData.SKILL_ROBOT:
 			missileTf1 = GameController.Instance.missileAnim1.gameObject.transform;
 			missileTf1.gameObject.SetActive(false);
 			missileTf2 = GameController.Instance.missileAnim2.gameObject.transform;
@@ -318,7 +318,7 @@ public class Hero : MonoBehaviour
 	void SkillSAnimationCompleted(tk2dSpriteAnimator a, tk2dSpriteAnimationClip c)
 	{
 		isSkillClip=false;
-		ShowSkillEffect(4);
+		ShowSkillEffect(PlayerData.SKILL_SPEED);
 	}
 
 
@@ -371,8 +371,8 @@ public class Hero : MonoBehaviour
 		{
 			if(isHeadHit)
 			{
-				// With skills 2, 4, 9 and 14 a rock overhead does not switch to the sit clip.
-				if(activeSkillID != 4 && activeSkillID != 9 && activeSkillID != 2 && activeSkillID != 14)
+				// With the shield, speed, speed2 and hulk skills a rock overhead does not switch to the sit clip.
+				if(activeSkillID != PlayerData.SKILL_SPEED && activeSkillID != PlayerData.SKILL_SPEED2 && activeSkillID != PlayerData.SKILL_SHIELD && activeSkillID != PlayerData.SKILL_HULK)
 					PlayClip(sitClip, false);
 			}
 			else
@@ -386,7 +386,7 @@ public class Hero : MonoBehaviour
 			{
 				PlayClip(moveClip, false);
 			}
-			else if(activeSkillID == 8)
+			else if(activeSkillID == PlayerData.SKILL_FLY)
 			{
 				PlayClip(moveClip, false);
 			}
@@ -402,7 +402,7 @@ public class Hero : MonoBehaviour
 	
 	void UpdateBall()
 	{
-		if(data.GetSkillID() == 15)
+		if(data.GetSkillID() == PlayerData.SKILL_SOCCER)
 		{
 			ballTf.localScale = new Vector3(playerSprite.scale.x, 1, 1);
 			if(isBallShoot)
@@ -430,7 +430,7 @@ public class Hero : MonoBehaviour
 				}
 			}
 		}
-		else if(data.GetSkillID() == 16)
+		else if(data.GetSkillID() == PlayerData.SKILL_ROBOT)
 		{
 			if(isMissile)
 			{
@@ -533,9 +533,9 @@ public class Hero : MonoBehaviour
 		// This refreshes the left, right and jump input flags before they are read below.
 		IngameUI.Instance.CheckMoveControl();
 
-		// With skill 8 the hero moves only along the aim vector toward the target rock and only
+		// With the fly skill the hero moves only along the aim vector toward the target rock and only
 		// while right is held; left stops it.
-		if(activeSkillID == 8)
+		if(activeSkillID == PlayerData.SKILL_FLY)
 		{
 			if(IngameUI.Instance.isLeft)
 			{
@@ -568,7 +568,7 @@ public class Hero : MonoBehaviour
 			rigidbody2D.velocity = new Vector2(flyVelX * h, flyVelY * h);
 			return;
 		}
-		else if(activeSkillID == 5)
+		else if(activeSkillID == PlayerData.SKILL_3D)
 		{
 			if(IsOut())
 			{
@@ -652,7 +652,7 @@ public class Hero : MonoBehaviour
 			{
 				if(!isTrans)
 				{
-					if(activeSkillID == 2)
+					if(activeSkillID == PlayerData.SKILL_SHIELD)
 					{
 						Rock rock = deadHit.collider.gameObject.GetComponent<Rock>();
 						if(rock)
@@ -660,11 +660,11 @@ public class Hero : MonoBehaviour
 							rock.Demolish();
 							Map.Instance.CreateRockFrag(transform.position.x - 0.5f, transform.position.y + 2);
 							Map.Instance.CreateRockFrag(transform.position.x + 0.5f, transform.position.y + 2);
-							// After skill 2 breaks a crushing rock, the up rock slide is stopped.
+							// After the shield skill breaks a crushing rock, the up rock slide is stopped.
 							Map.Instance.SetUpRockSlide(false);
 						}
 					}
-					else if(activeSkillID == 14)
+					else if(activeSkillID == PlayerData.SKILL_HULK)
 					{
 						
 						if(!isSkillClip)
@@ -673,9 +673,9 @@ public class Hero : MonoBehaviour
 					else
 					{
 
-						// Skill 6 turns a crush into a zombie state that revives later; any other
+						// The rebirth skill turns a crush into a zombie state that revives later; any other
 						// skill, or none, ends the run.
-						if(activeSkillID == 6)
+						if(activeSkillID == PlayerData.SKILL_REBIRTH)
 						{
 							SetZombie();
 						}
@@ -694,7 +694,7 @@ public class Hero : MonoBehaviour
 			}
 			else
 			{
-				if(activeSkillID == 2)
+				if(activeSkillID == PlayerData.SKILL_SHIELD)
 				{
 					Rock rock = upHit.collider.gameObject.GetComponent<Rock>();
 					if(rock)
@@ -704,7 +704,7 @@ public class Hero : MonoBehaviour
 						Map.Instance.CreateRockFrag(transform.position.x + 0.5f, transform.position.y + 2);
 					}
 				}
-				else if(activeSkillID == 14)
+				else if(activeSkillID == PlayerData.SKILL_HULK)
 				{
 					
 					if(!isSkillClip)
@@ -840,7 +840,7 @@ public class Hero : MonoBehaviour
 		
 		if(IngameUI.Instance.isSkill)
 		{
-			if(data.GetSkillID() == 12 && !isHammering)
+			if(data.GetSkillID() == PlayerData.SKILL_HAMMER && !isHammering)
 			{
 				isHammering = true;
 				PlayClip(playerAnimator.GetClipByName("skillClip"), true);
@@ -873,7 +873,7 @@ public class Hero : MonoBehaviour
 					}
 				}
 			}
-			else if(data.GetSkillID() == 15 && !isBallSkill)
+			else if(data.GetSkillID() == PlayerData.SKILL_SOCCER && !isBallSkill)
 			{
 				isBallSkill = true;
 				isBallShoot = false;
@@ -908,7 +908,7 @@ public class Hero : MonoBehaviour
 						};
 			
 			}
-			else if(data.GetSkillID() == 16 && !isMissile)
+			else if(data.GetSkillID() == PlayerData.SKILL_ROBOT && !isMissile)
 			{
 				Debug.Log("Missile!!!");
 				isMissile=true;
@@ -999,7 +999,7 @@ public class Hero : MonoBehaviour
 		skillEffectAnimator.gameObject.SetActive(false);
 		renderer.enabled = true;
 		
-		GameController.Instance.EndSkill(5);
+		GameController.Instance.EndSkill(PlayerData.SKILL_3D);
 	}
 	
 	public bool IsOut()
@@ -1073,7 +1073,7 @@ public class Hero : MonoBehaviour
 		IgnoreUpRock(false);
 		Util.d("ZOMBIE REBIRTH");
 		
-		GameController.Instance.EndSkill(6);
+		GameController.Instance.EndSkill(PlayerData.SKILL_REBIRTH);
 	}
 	void SetZombie()
 	{
@@ -1139,34 +1139,34 @@ public class Hero : MonoBehaviour
 			skillEffectAnimator.AnimationCompleted = SkillEffectAnimationCompleted;
 			skillEffectObject.transform.localPosition = new Vector3(0, 0.4f, 0);
 		}
-		else if(skillID == 7)
+		else if(skillID == PlayerData.SKILL_GEM)
 		{
 			skillEffectAnimator.Library = playerAnimator.Library;
 			skillEffectAnimator.Play("skillClip");
 			skillEffectAnimator.AnimationCompleted = SkillEffectAnimationCompleted;
 			skillEffectObject.transform.localPosition = new Vector3(0, 1.2f, 0);
 		}
-		else if(skillID == 6)
+		else if(skillID == PlayerData.SKILL_REBIRTH)
 		{
 			skillEffectAnimator.Library = playerAnimator.Library;
 			skillEffectAnimator.Play("skillFxClip");
 			skillEffectObject.transform.localPosition = new Vector3(0, 1.1f, 0);
 			skillEffectAnimator.AnimationCompleted = null;
 		}
-		else if(skillID == 4)
+		else if(skillID == PlayerData.SKILL_SPEED)
 		{
 			skillEffectAnimator.Library = playerAnimator.Library;
 			skillEffectAnimator.Play("skillFxClip");
 			skillEffectAnimator.AnimationCompleted = SkillEffectAnimationCompleted;
 			skillEffectObject.transform.localPosition = new Vector3(0, 0, 0);
 		}
-		else if(skillID == 9)
+		else if(skillID == PlayerData.SKILL_SPEED2)
 		{
 			skillEffectAnimator.Play("skillStartClip");
 			skillEffectAnimator.AnimationCompleted = SkillEffectAnimationCompleted;
 			skillEffectObject.transform.localPosition = new Vector3(0, 0.4f, 0);
 		}
-		else if(skillID == 10)
+		else if(skillID == PlayerData.SKILL_SLOW)
 		{
 			skillEffectAnimator.Play("skillStartClip");
 			// The slow time effect plays its start clip and then loops the character's skill clip
@@ -1179,7 +1179,7 @@ public class Hero : MonoBehaviour
 								skillEffectObject.transform.localPosition = new Vector3(0, 0, 0);
 							};
 		}
-		else if(skillID == 14)
+		else if(skillID == PlayerData.SKILL_HULK)
 		{
 			skillEffectAnimator.Play("skillStartClip");
 			skillEffectAnimator.AnimationCompleted = SkillEffectAnimationCompleted;
@@ -1224,23 +1224,23 @@ public class Hero : MonoBehaviour
 			case -1:
 				break;
 			
-			case 6:
+			case PlayerData.SKILL_REBIRTH:
 				ShowSkillEffect(skillID);
 				break;
-			case 3:
+			case PlayerData.SKILL_HINT:
 				ShowSkillEffect();
 				jumpClip = playerAnimator.GetClipByName("skillJumpClip");
 				stayClip = playerAnimator.GetClipByName("skillStayClip");
 				moveClip = playerAnimator.GetClipByName("skillMoveClip");
 				break;
-			case 1:
+			case PlayerData.SKILL_STOP:
 				// skillBG exists only if LoadPlayer created it for a character whose own skill is
-				// 1.
+				// the stop skill.
 				skillBG.gameObject.SetActive(true);
 				Map.Instance.Blink();
 				
 				break;
-			case 13:
+			case PlayerData.SKILL_ICE:
 				ShowSkillEffect();
 				
 				Map.Instance.Blink();
@@ -1248,57 +1248,57 @@ public class Hero : MonoBehaviour
 				moveClip = playerAnimator.GetClipByName("skillMoveClip");
 				jumpClip = moveClip;
 				break;
-			case 4:
+			case PlayerData.SKILL_SPEED:
 				// isSkillClip is set at once, so normal clip selection stays paused for the 0.3
 				// second delay before SetSpeedUp.
 				isSkillClip = true;
 				Invoke("SetSpeedUp", 0.3f);
 				break;
-			case 9:
+			case PlayerData.SKILL_SPEED2:
 				ShowSkillEffect(skillID);
 				Invoke("SetSpeedUp2", 0.1f);
 				break;
-			case 8:
+			case PlayerData.SKILL_FLY:
 				ShowSkillEffect();
 				stayClip = playerAnimator.GetClipByName("skillStayClip");
 				moveClip = playerAnimator.GetClipByName("skillMoveClip");
 				rigidbody2D.isKinematic = true;
 				rigidbody2D.gravityScale = 0;
 				break;
-			case 5:
+			case PlayerData.SKILL_3D:
 				Teleport();
 				break;
-			case 2:
+			case PlayerData.SKILL_SHIELD:
 				ShowSkillEffect();
 				jumpClip = playerAnimator.GetClipByName("skillJumpClip");
 				stayClip = playerAnimator.GetClipByName("skillStayClip");
 				moveClip = playerAnimator.GetClipByName("skillMoveClip");
 				break;
-			case 7:
+			case PlayerData.SKILL_GEM:
 				ShowSkillEffect(skillID);
 				break;
-			case 10:
-				ShowSkillEffect(10);
+			case PlayerData.SKILL_SLOW:
+				ShowSkillEffect(PlayerData.SKILL_SLOW);
 				SetSlow(true);
 				break;
-			case 11:
+			case PlayerData.SKILL_TRANS:
 				SetTrans(true);
 				break;
-			case 12:
+			case PlayerData.SKILL_HAMMER:
 				ShowSkillEffect();
 				jumpClip = playerAnimator.GetClipByName("skillJumpClip");
 				stayClip = playerAnimator.GetClipByName("skillStayClip");
 				moveClip = playerAnimator.GetClipByName("skillMoveClip");
 				break;
-			case 14:
+			case PlayerData.SKILL_HULK:
 				ShowSkillEffect(skillID);
 				jumpClip = playerAnimator.GetClipByName("skillJumpClip");
 				stayClip = playerAnimator.GetClipByName("skillStayClip");
 				moveClip = playerAnimator.GetClipByName("skillMoveClip");
 				break;
-			case 15:
+			case PlayerData.SKILL_SOCCER:
                 break;
-            case 16:
+            case PlayerData.SKILL_ROBOT:
 				ShowSkillEffect();
 				jumpClip = playerAnimator.GetClipByName("skillJumpClip");
 				stayClip = playerAnimator.GetClipByName("skillStayClip");
@@ -1318,33 +1318,33 @@ public class Hero : MonoBehaviour
 			case -1:
 				break;
 			
-			case 3:
+			case PlayerData.SKILL_HINT:
 				jumpClip = playerAnimator.GetClipByName("jumpClip");
 				stayClip = playerAnimator.GetClipByName("stayClip");
 				moveClip = playerAnimator.GetClipByName("moveClip");
 				break;
-			case 1:
+			case PlayerData.SKILL_STOP:
 				skillBG.gameObject.SetActive(false);
 				break;
-			case 13:
+			case PlayerData.SKILL_ICE:
 				stayClip = playerAnimator.GetClipByName("stayClip");
 				moveClip = playerAnimator.GetClipByName("moveClip");
 				jumpClip = moveClip;
 				break;
-			case 4:
-			case 9:
+			case PlayerData.SKILL_SPEED:
+			case PlayerData.SKILL_SPEED2:
 				jumpClip = playerAnimator.GetClipByName("jumpClip");
 				stayClip = playerAnimator.GetClipByName("stayClip");
 				moveClip = playerAnimator.GetClipByName("moveClip");
 				SetSpeedRate(1);
 				break;
-			case 8:
+			case PlayerData.SKILL_FLY:
 				stayClip = playerAnimator.GetClipByName("stayClip");
 				moveClip = playerAnimator.GetClipByName("moveClip");
 				rigidbody2D.gravityScale = GRAVITY_SCALE;
 				rigidbody2D.isKinematic = false;
 				break;
-			case 5:
+			case PlayerData.SKILL_3D:
 				if(isTeleportMoving)
 				{
 					transform.position = flyTargetVector;
@@ -1354,32 +1354,32 @@ public class Hero : MonoBehaviour
 
 				renderer.enabled = true;
 				break;
-			case 2:
+			case PlayerData.SKILL_SHIELD:
 				jumpClip = playerAnimator.GetClipByName("jumpClip");
 				stayClip = playerAnimator.GetClipByName("stayClip");
 				moveClip = playerAnimator.GetClipByName("moveClip");
 				break;
-			case 10:
+			case PlayerData.SKILL_SLOW:
 				skillEffectAnimator.gameObject.SetActive(false);
 				SetSlow(false);
 				break;
-			case 11:
+			case PlayerData.SKILL_TRANS:
 				SetTrans(false);
 				break;
-			case 12:
+			case PlayerData.SKILL_HAMMER:
 				jumpClip = playerAnimator.GetClipByName("jumpClip");
 				stayClip = playerAnimator.GetClipByName("stayClip");
 				moveClip = playerAnimator.GetClipByName("moveClip");
 				break;
-			case 14:
+			case PlayerData.SKILL_HULK:
 				jumpClip = playerAnimator.GetClipByName("jumpClip");
 				stayClip = playerAnimator.GetClipByName("stayClip");
 				moveClip = playerAnimator.GetClipByName("moveClip");
 				break;
-			case 15:
+			case PlayerData.SKILL_SOCCER:
 				break;
 				
-			case 16:
+			case PlayerData.SKILL_ROBOT:
 				jumpClip = playerAnimator.GetClipByName("jumpClip");
 				stayClip = playerAnimator.GetClipByName("stayClip");
 				moveClip = playerAnimator.GetClipByName("moveClip");

@@ -56,8 +56,6 @@ public class Map : MonoBehaviour {
 	const float GEM_AIR_Y = 1.3f;		// in reach with a jump
 	const float FADE_DURATION = 0.3f;
 	const float BLINK_DURATION = 0.2f;
-	const int HINT_SKILL = 3;
-	const int GEM_SKILL = 7;
 	const int SPEED_PATTERN = 3;
 	const int BIRD_PERCENT = 8;
 	const int PARTICLE_COUNT = 8;
@@ -255,11 +253,11 @@ public class Map : MonoBehaviour {
 		LayColumns();
 		
 		int heroSkill = (next && Hero.Instance) ? Hero.Instance.GetActiveSkill() : -1;
-		bool hint = GameController.Instance.IsShowHint() || skillID == HINT_SKILL || heroSkill == HINT_SKILL;
+		bool hint = GameController.Instance.IsShowHint() || skillID == PlayerData.SKILL_HINT || heroSkill == PlayerData.SKILL_HINT;
 		MakeHole(next, hint);
 		
 		int turn = Gem.GEM_DROP_NONE;
-		if (skillID == GEM_SKILL || heroSkill == GEM_SKILL) {
+		if (skillID == PlayerData.SKILL_GEM || heroSkill == PlayerData.SKILL_GEM) {
 			turn = Gem.GEM_DROP_FULL;
 		} else if (data.gemData != null) {
 			turn = data.gemData.turns[GameController.Instance.GetSlamCount() % GemData.GEM_TURNS];
