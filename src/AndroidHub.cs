@@ -57,7 +57,7 @@ public class AndroidHub : MonoBehaviour {
         if (!this.isHub) return;
 
         if (activity != null) {
-            activity.Call("InitFlurry", "YOUR_FLURRY_API_KEY");
+            activity.Call("InitFlurry", GameConfig.FLURRY_KEY);
 			Util.d("InitFlurry Done");
 		}
 	}

@@ -46,9 +46,9 @@ public class BuyPopup : MonoBehaviour {
         // lv
         tk2dTextMesh lvMesh = lvObject.GetComponent<tk2dTextMesh>();
         lvMesh.text = string.Format("{0} {1}/{2}",
-            Lang.Instance.Get("level"),
+            Lang.Instance.Get(Lang.LEVEL),
             lv,
-            7);
+            GameConfig.MAX_LEVEL);
         
         // skill
         tk2dTextMesh skillTextMesh = skillTextObject.GetComponent<tk2dTextMesh>();
@@ -57,7 +57,7 @@ public class BuyPopup : MonoBehaviour {
         // cooltime
         tk2dTextMesh cooltimeTextMesh = cooltimeObject.GetComponent<tk2dTextMesh>();
         cooltimeTextMesh.text = string.Format("{0}: {1}",
-            Lang.Instance.Get("cooltime"),
+            Lang.Instance.Get(Lang.COOLTIME),
             data.GetCooltime(lv));
 
         // lvup
@@ -67,7 +67,7 @@ public class BuyPopup : MonoBehaviour {
         // speed
         tk2dTextMesh speedTextMesh = speedTextObject.GetComponent<tk2dTextMesh>();
         speedTextMesh.text = string.Format("{0}: {1}",
-            Lang.Instance.Get("speed"),
+            Lang.Instance.Get(Lang.SPEED),
             PlayerManager.Instance.GetPlayerSpeed(id, lv));
 
         tk2dTextMesh speedUpTextMesh = speedUpTextObject.GetComponent<tk2dTextMesh>();
@@ -75,10 +75,10 @@ public class BuyPopup : MonoBehaviour {
         if (lv == 0) {
             lvupTextMesh.gameObject.SetActive(false);
             lvMesh.text = string.Format("{0} {1}",
-                Lang.Instance.Get("level"),
+                Lang.Instance.Get(Lang.LEVEL),
                 1);
             cooltimeTextMesh.text = string.Format("{0}: {1}",
-                Lang.Instance.Get("cooltime"), 
+                Lang.Instance.Get(Lang.COOLTIME), 
                 data.GetCooltime(1));
             lvupDetailTextMesh.gameObject.SetActive(false);
             levelArrowObject.SetActive(false);
@@ -86,7 +86,7 @@ public class BuyPopup : MonoBehaviour {
             speedUpTextObject.SetActive(false);
             speedUpArrowObject.SetActive(false);
         }
-        else if (lv == 7) {
+        else if (lv == GameConfig.MAX_LEVEL) {
             lvupTextMesh.gameObject.SetActive(false);
             lvupDetailTextMesh.gameObject.SetActive(false);
             levelArrowObject.SetActive(false);
@@ -139,7 +139,7 @@ public class BuyPopup : MonoBehaviour {
             gem2TextMesh.gameObject.SetActive(true);
             buySprite.gameObject.SetActive(true);
             newSpriteObject.SetActive(true);
-        } else if (lv == 7) {
+        } else if (lv == GameConfig.MAX_LEVEL) {
             gemSprite2.gameObject.SetActive(false);
             gem2TextMesh.gameObject.SetActive(false);
             buySprite.gameObject.SetActive(false);
@@ -212,7 +212,7 @@ public class BuyPopup : MonoBehaviour {
 
         if (requiredGemCount <= User.Instance.GetGemCount(id)) {
             int nextLv = lv + 1;
-            if (nextLv <= 7 && nextLv >= 0) {
+            if (nextLv <= GameConfig.MAX_LEVEL && nextLv >= 0) {
                 User.Instance.AddGem(id, -requiredGemCount);
                 User.Instance.SetPlayerLevel(id, nextLv);
                 User.Instance.SaveData();
@@ -223,7 +223,7 @@ public class BuyPopup : MonoBehaviour {
             }
             this.Show(id);
         } else {
-            ShowMessage(Lang.Instance.Get("not_enough_gem"));
+            ShowMessage(Lang.Instance.Get(Lang.NOT_ENOUGH_GEM));
         }
     }
 

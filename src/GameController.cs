@@ -41,7 +41,7 @@ public class GameController : MonoBehaviour
 	
 	STATE state;
 	PLAY_STATE playState;
-	int [] gemCounts = new int[16];
+	int [] gemCounts = new int[GameConfig.CHAR_COUNT];
 	bool isPaused;
 	int distance;
 	int playCount;
@@ -112,7 +112,7 @@ public class GameController : MonoBehaviour
 		DOTween.Init(true, false, LogBehaviour.ErrorsOnly);
 		if (Advertisement.isSupported)
 		{
-			Advertisement.Initialize("YOUR_UNITY_ADS_GAME_ID", false);
+			Advertisement.Initialize(GameConfig.UNITY_ADS_ID, GameConfig.ADS_TEST_MODE);
 		}
 		Util.d("lang:" + Application.systemLanguage);
 	}
@@ -1075,7 +1075,7 @@ public class GameController : MonoBehaviour
 			}
 			else
 			{
-				popup.ShowPopup ("quit_game", () => {
+				popup.ShowPopup (Lang.QUIT_GAME, () => {
 					Application.Quit ();
 				}, null);
 			}
@@ -1438,8 +1438,8 @@ public class GameController : MonoBehaviour
 	{
 		creditBackButtonObject.GetComponent<tk2dSprite>().SetSprite(Lang.Instance.GetResource("result_05"));
 		optionBackButtonObject.GetComponent<tk2dSprite>().SetSprite(Lang.Instance.GetResource("result_05"));
-		langObject.GetComponent<tk2dTextMesh>().text = Lang.Instance.Get("language");
-		langButtonObject.GetComponent<tk2dTextMesh>().text = Lang.Instance.Get("language_val");
+		langObject.GetComponent<tk2dTextMesh>().text = Lang.Instance.Get(Lang.LANGUAGE);
+		langButtonObject.GetComponent<tk2dTextMesh>().text = Lang.Instance.Get(Lang.LANGUAGE_VAL);
 		restoreButtonObject.GetComponent<tk2dSprite>().SetSprite(Lang.Instance.GetResource("restore"));
 		ResultMenu.Instance.UpdateLang ();
 	}

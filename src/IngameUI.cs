@@ -249,7 +249,7 @@ public class IngameUI : MonoBehaviour {
 	
 	public void OnMenuClick() {
 		// popup here
-		GameController.Instance.popup.ShowPopup("quit_play", delegate() {
+		GameController.Instance.popup.ShowPopup(Lang.QUIT_PLAY, delegate() {
 			Pause(false);
 			GameController.Instance.popup.ClosePopup();
 			GameController.Instance.QuitPlay();

@@ -935,7 +935,7 @@ public class Map : MonoBehaviour {
 		if (data == null || data.gemData == null || data.gemData.type == 0) {
 			return GameController.Instance.GetPlayerID();
 		}
-		return Random.Range(0, 16);
+		return Random.Range(0, GameConfig.CHAR_COUNT);
 	}
 	
 	Gem SpawnGem(int owner, float x, float y) {

@@ -21,7 +21,7 @@ public class GemData
 {
 	public int id;
 	public int type;
-	public int[] turns = new int[5];
+	public int[] turns = new int[GEM_TURNS];
 	public const int GEM_TURNS = 5;
 }
 public class MapManager
@@ -45,7 +45,7 @@ public class MapManager
 		{
 			// A missing resource leaves csvText null; the resulting exception is caught below like
 			// a parse error.
-			TextAsset csvText = Resources.Load("gem") as TextAsset;
+			TextAsset csvText = Resources.Load(GameConfig.GEM_PATH) as TextAsset;
 			try {
 				string[,] grid = CsvParser.SplitCsvGrid(Util.dc(csvText.text));
 				// Row 0 is the header and the last two rows are skipped. With an upper bound of
@@ -72,7 +72,7 @@ public class MapManager
 		}
 		// Map
 		{
-			TextAsset csvText = Resources.Load("map") as TextAsset;
+			TextAsset csvText = Resources.Load(GameConfig.MAP_PATH) as TextAsset;
 			try {
 				string[,] grid = CsvParser.SplitCsvGrid(Util.dc(csvText.text));
 				int size = grid.GetUpperBound(1) - 1;

@@ -29,7 +29,7 @@ public class Option
 	{
 		if(root != null) {
 			Util.d("Option SAVE: " + root.ToString());
-			PlayerPrefs.SetString("OPTION", root.ToString());
+			PlayerPrefs.SetString(GameConfig.PREF_OPTION, root.ToString());
 		}
 	}
 	public int Get(OptionData opt)
@@ -44,7 +44,7 @@ public class Option
 	}
 	public void Load()
 	{
-		string json = PlayerPrefs.GetString("OPTION");
+		string json = PlayerPrefs.GetString(GameConfig.PREF_OPTION);
 		Util.d("Option LOAD: " + json);
 		// With nothing stored, defaults are set in memory only; they persist once Save is called.
 		if(json.Length == 0) {

@@ -7,9 +7,9 @@ public class PlayerData
 	/// <summary>
 	/// Seven levels per character; Parse reads exactly seven entries from each array.
 	/// </summary>
-	private int[] levelupGems = new int[7];
-	private int[] coolTimes = new int[7];
-	private int[] skillValues = new int[7];
+	private int[] levelupGems = new int[GameConfig.MAX_LEVEL];
+	private int[] coolTimes = new int[GameConfig.MAX_LEVEL];
+	private int[] skillValues = new int[GameConfig.MAX_LEVEL];
 	private int skillId;
 	private bool isEnabled;
 	public int animId;
@@ -103,7 +103,7 @@ public class PlayerData
 	public void Parse(JSONNode node)
 	{
 		this.id = node["id"].AsInt;
-		for(int i = 0; i < 7; i++) {
+		for(int i = 0; i < GameConfig.MAX_LEVEL; i++) {
 			this.levelupGems[i] = node["levelup_gem"][i].AsInt;
 			this.coolTimes[i] = node["cooltime"][i].AsInt;
 			this.skillValues[i] = node["skill_value"][i].AsInt;

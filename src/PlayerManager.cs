@@ -14,8 +14,8 @@ public class PlayerManager
 	/// <summary>
 	/// Fixed at 16 slots. Extra characters in the data are ignored, and unfilled slots stay null.
 	/// </summary>
-	private PlayerData[] data = new PlayerData[16];
-	public int[] gemIDs = new int[16];
+	private PlayerData[] data = new PlayerData[GameConfig.CHAR_COUNT];
+	public int[] gemIDs = new int[GameConfig.CHAR_COUNT];
 	public int GetGemIdByID(int id)
 	{
 		return gemIDs[id];
@@ -28,7 +28,7 @@ public class PlayerManager
 	public void Load()
 	{
 		Util.d("PlayerManager.Load");
-		TextAsset dataText = Resources.Load("char") as TextAsset;
+		TextAsset dataText = Resources.Load(GameConfig.CHAR_JSON_PATH) as TextAsset;
 		JSONNode root = null;
 		try {
 			root = JSON.Parse(Util.dc(dataText.text));
@@ -43,7 +43,7 @@ public class PlayerManager
 		// data is filled by array position while gemIDs uses each entry's id field, so the two
 		// should agree.
 		JSONNode node = root["chars"];
-		for(int i = 0; i < 16; i++) {
+		for(int i = 0; i < GameConfig.CHAR_COUNT; i++) {
 			if(i >= node.Count)
 				break;
 			this.data[i] = new PlayerData();

@@ -306,7 +306,7 @@ public class PlayerPanel : MonoBehaviour {
 			go.transform.position = new Vector3(xpos + spacing * i + GameController.SCREEN_WIDTH / GameController.CAMERA_SCALE, 1f, 0);
 			PlayerButton pb = go.GetComponent<PlayerButton>();
 			// Page two holds ids 8 to 15; slots past 16 characters become placeholders.
-			if(i + PAGE_CHAR_COUNT < 16)
+			if(i + PAGE_CHAR_COUNT < GameConfig.CHAR_COUNT)
 				pb.SetData(i + PAGE_CHAR_COUNT);
 			else
 				pb.SetDummy();

@@ -176,9 +176,9 @@ public class ResultMenu : MonoBehaviour {
 	}
 	
 	public void UpdateLang() {
-		maxDistObject.GetComponent<tk2dTextMesh>().text = Lang.Instance.Get("max_distance");
-		distObject.GetComponent<tk2dTextMesh>().text = Lang.Instance.Get("distance");
-		toUpdateObject.GetComponent<tk2dTextMesh>().text = Lang.Instance.Get("to_be_updated");
+		maxDistObject.GetComponent<tk2dTextMesh>().text = Lang.Instance.Get(Lang.MAX_DISTANCE);
+		distObject.GetComponent<tk2dTextMesh>().text = Lang.Instance.Get(Lang.DISTANCE);
+		toUpdateObject.GetComponent<tk2dTextMesh>().text = Lang.Instance.Get(Lang.TO_BE_UPDATED);
 		
 		playButtonObject.GetComponent<tk2dSprite>().SetSprite(Lang.Instance.GetResource("result_00"));
 	}
@@ -197,8 +197,8 @@ public class ResultMenu : MonoBehaviour {
 		GameController.Instance.PlaySound(AudioManager.Instance.select, 1f);
 		
 		// Nothing happens when no video is ready; no reward and no fallback.
-		if (Advertisement.IsReady("rewardedVideoZone")) {
-			Advertisement.Show("rewardedVideoZone", new ShowOptions {
+		if (Advertisement.IsReady(GameConfig.UNITY_ADS_ZONE)) {
+			Advertisement.Show(GameConfig.UNITY_ADS_ZONE, new ShowOptions {
 				resultCallback = result => {
 					// Only a video watched to the end is rewarded.
 					if (result != UnityEngine.Advertisements.ShowResult.Finished) {
@@ -214,15 +214,15 @@ public class ResultMenu : MonoBehaviour {
 						gem2 = (gem2 + 1) % User.MAX_NUM_OF_CHARATERS;
 					}
 					
-					User.Instance.AddGem(gem1, 20);
-					User.Instance.AddGem(gem2, 20);
+					User.Instance.AddGem(gem1, GameConfig.ADS_GEM_COUNT);
+					User.Instance.AddGem(gem2, GameConfig.ADS_GEM_COUNT);
 					
-					playerPanel.UpdatePlayerButton(gem1, 20);
-					playerPanel.UpdatePlayerButton(gem2, 20);
+					playerPanel.UpdatePlayerButton(gem1, GameConfig.ADS_GEM_COUNT);
+					playerPanel.UpdatePlayerButton(gem2, GameConfig.ADS_GEM_COUNT);
 					
 					User.Instance.SaveData ();
 					
-					adsLinkObject.OnAdsEnd(gem1, 20, gem2, 20);
+					adsLinkObject.OnAdsEnd(gem1, GameConfig.ADS_GEM_COUNT, gem2, GameConfig.ADS_GEM_COUNT);
 					
 					GameController.Instance.isJustAdsWatch = true;
           
@@ -235,7 +235,7 @@ public class ResultMenu : MonoBehaviour {
 	public void OnRateClick() {
         GameController.Instance.PlaySound(AudioManager.Instance.select, 1f);
 
-		Application.OpenURL("market://details?id=com.belmetix.crevicehero");
+		Application.OpenURL(GameConfig.MARKET_URL);
 		
 		User.Instance.SetRated(true);
       
@@ -247,13 +247,13 @@ public class ResultMenu : MonoBehaviour {
 		
 		int gem1 = PickGem();
 		
-        User.Instance.AddGem(gem1, 5);
+        User.Instance.AddGem(gem1, GameConfig.GIFT_GEM_COUNT);
 		
-		playerPanel.UpdatePlayerButton(gem1, 5);
+		playerPanel.UpdatePlayerButton(gem1, GameConfig.GIFT_GEM_COUNT);
 	
 		User.Instance.SaveData ();
 		
-		giftLinkObject.OnClick(gem1, 5);
+		giftLinkObject.OnClick(gem1, GameConfig.GIFT_GEM_COUNT);
       
       Util.LogEvent("giftlink");
 	}
@@ -262,11 +262,11 @@ public class ResultMenu : MonoBehaviour {
 		GameController.Instance.PlaySound(AudioManager.Instance.select, 1f);
 		
 		if (linkID == LINK_TAP) {
-			Application.OpenURL("market://details?id=com.lorrotia.game.tapspace");
+			Application.OpenURL(GameConfig.TAPSPACE);
           	
             Util.LogEvent("gamelink_tapspace");
 		} else if (linkID == LINK_TEMPLAR) {
-			Application.OpenURL("market://details?id=com.belmetix.knight");
+			Application.OpenURL(GameConfig.TEMPLAR);
 			
             Util.LogEvent("gamelink_templar");
 		}

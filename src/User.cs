@@ -25,8 +25,8 @@ public class User
     /// <summary>
     /// Every per-character array has 16 slots, so ids must be 0 to 15.
     /// </summary>
-    int[] gemCounts = new int[16];
-    public int[] playerLevels = new int[16];
+    int[] gemCounts = new int[MAX_NUM_OF_CHARATERS];
+    public int[] playerLevels = new int[MAX_NUM_OF_CHARATERS];
 
     int maxDistance;
 
@@ -90,7 +90,7 @@ public class User
     public void SetPlayerLevel(int index, int level)
     {
         // Levels outside 0 to 7 are ignored and leave the stored level unchanged.
-        if (level > 7 || level < 0)
+        if (level > MAX_PLAYER_LEVEL || level < 0)
             return;
 
         playerLevels[index] = level;
@@ -146,7 +146,7 @@ public class User
         data[GAME_LINK_IDX].AsInt = linkGameIdx;
 
         // Keys become "gem_count_0" to "gem_count_15" and "char_level_0" to "char_level_15".
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < MAX_NUM_OF_CHARATERS; i++)
         {
             data[GEM_COUNTS + i].AsInt = gemCounts[i];
             data[CHAR_LEVELS + i].AsInt = playerLevels[i];
@@ -155,13 +155,13 @@ public class User
         string serialized = data.ToString();
         // xs is its own inverse, so LoadData reverses this with the same call.
         string encrypted = Util.xs(serialized);
-        PlayerPrefs.SetString("background_image1", encrypted);
+        PlayerPrefs.SetString(GameConfig.PREF_USER, encrypted);
     }
 
 
     public void LoadData()
     {
-        string loaded = PlayerPrefs.GetString("background_image1");
+        string loaded = PlayerPrefs.GetString(GameConfig.PREF_USER);
         // An empty preference gives an empty object, so every field loads as 0.
         if (loaded.Length == 0)
         {
@@ -203,7 +203,7 @@ public class User
         linkIdx = data[LINK_IDX].AsInt;
         linkGameIdx = data[GAME_LINK_IDX].AsInt;
 
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < MAX_NUM_OF_CHARATERS; i++)
         {
             gemCounts[i] = data[GEM_COUNTS + i].AsInt;
             int playerLevel = data[CHAR_LEVELS + i].AsInt;
@@ -211,8 +211,8 @@ public class User
             // Character 0 always loads at level 1 or higher. All levels are capped at 7.
             if (i == 0 && playerLevel < 1)
                 playerLevel = 1;
-            if (playerLevel > 7)
-                playerLevel = 7;
+            if (playerLevel > MAX_PLAYER_LEVEL)
+                playerLevel = MAX_PLAYER_LEVEL;
 
             playerLevels[i] = playerLevel;
         }
@@ -223,7 +223,7 @@ public class User
         int curLevel = playerLevels[playerID];
         PlayerData data = PlayerManager.Instance.GetDataByID(playerID);
 
-        if (curLevel == 7)
+        if (curLevel == MAX_PLAYER_LEVEL)
             return false;
 
         // At level 0 one unit of cash is enough. Otherwise the check falls through to the gem cost
@@ -248,14 +248,14 @@ public class User
     {
         // Blanking the preference makes LoadData produce defaults, which SaveData then writes
         // back.
-        PlayerPrefs.SetString("background_image1", string.Empty);
+        PlayerPrefs.SetString(GameConfig.PREF_USER, string.Empty);
         LoadData();
         SaveData();
     }
 
     public void AddGems(int count)
     {
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < MAX_NUM_OF_CHARATERS; i++)
         {
             // Unlike AddGem, totals here are not clamped at zero.
             gemCounts[i] += count;
@@ -264,7 +264,7 @@ public class User
 
     public void UnlockPlayers()
     {
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < MAX_NUM_OF_CHARATERS; i++)
         {
             // Only level 0 characters are raised to 1. Higher levels are kept.
             if (playerLevels[i] == 0)
@@ -292,7 +292,7 @@ public class User
             // "item_char_3" gives index 3. A non-numeric or out-of-range suffix changes no level.
             if (int.TryParse(idx, out charIdx))
             {
-                if (charIdx < 0 || charIdx >= 16)
+                if (charIdx < 0 || charIdx >= MAX_NUM_OF_CHARATERS)
                     return;
 
                 if (playerLevels[charIdx] == 0)
