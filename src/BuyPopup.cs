@@ -161,7 +161,7 @@ public class BuyPopup : MonoBehaviour {
 
         float gap = 1.4f;
         arrowFrame.transform.position = new Vector3(
-            gap * (-7.5f + (float)id),
+            gap * (-7.5f + id),
             arrowFrame.transform.position.y,
             arrowFrame.transform.position.z);
 

@@ -229,10 +229,10 @@ public class GameController : MonoBehaviour
 		darkPanel = transform.Find ("DARK").gameObject;
 		optionPanel = transform.Find ("OPTION").gameObject;
 		
-		UnityEngine.GameObject soundButton = optionPanel.transform.FindChild ("soundButton").gameObject;
+		GameObject soundButton = optionPanel.transform.FindChild ("soundButton").gameObject;
 		soundSprite = soundButton.GetComponent<tk2dSprite> ();
 		
-		UnityEngine.GameObject vibrationButton = optionPanel.transform.FindChild ("vibrateButton").gameObject;
+		GameObject vibrationButton = optionPanel.transform.FindChild ("vibrateButton").gameObject;
 		vibrationSprite = vibrationButton.GetComponent<tk2dSprite> ();
 	
 		restoreButtonObject.SetActive(false);
@@ -1689,7 +1689,7 @@ public class GameController : MonoBehaviour
 			return;
 		
 		byte[] bytes = screenShot.EncodeToPNG();
-		string filename = fileName(Convert.ToInt32(screenShot.width), Convert.ToInt32(screenShot.height));
+		string filename = fileName(screenShot.width, screenShot.height);
 		string path = Application.persistentDataPath + "/Snapshots/" + filename;
 		Util.d("screen shot!! " + path);
 		System.IO.File.WriteAllBytes(path, bytes);

@@ -1006,8 +1006,7 @@ public class Hero : MonoBehaviour
 	{
 		// The hero is out once it has fallen more than half a screen height in world units below
 		// the map base. For example, SCREEN_HEIGHT 960 with CAMERA_SCALE 40 gives a limit of 12.
-		bool isOut = (Map.Instance.baseY - transform.position.y > GameController.SCREEN_HEIGHT/GameController.CAMERA_SCALE/2);
-		return isOut;
+		return Map.Instance.baseY - transform.position.y > GameController.SCREEN_HEIGHT/GameController.CAMERA_SCALE/2;
 	}
 	
 	public bool IsDead()

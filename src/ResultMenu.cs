@@ -106,8 +106,7 @@ public class ResultMenu : MonoBehaviour {
 	private int PickGem() {
 		InitGemRandom();
 		if (gemBasketSize > 0) {
-			int	gemID = gemRandomBasket[UnityEngine.Random.Range(0, gemBasketSize)];
-			return gemID;
+			return gemRandomBasket[UnityEngine.Random.Range(0, gemBasketSize)];
 		}
 		
 		return UnityEngine.Random.Range(0, User.MAX_NUM_OF_CHARATERS);

@@ -229,9 +229,7 @@ public class Rock : MonoBehaviour {
 		float	scaleX = CAMERA_SCALE * width / (GameController.SCREEN_WIDTH);
 		float	scaleY = CAMERA_SCALE * height / (GameController.SCREEN_HEIGHT);
 		
-		float	texXFactor = CAMERA_SCALE * x / (GameController.SCREEN_WIDTH);
-		
-		float	texX = texXFactor;
+		float	texX = CAMERA_SCALE * x / (GameController.SCREEN_WIDTH);
 		float	texY = CAMERA_SCALE * (y + offsetY) / GameController.SCREEN_HEIGHT;
 		
 		// Assigning only on change avoids needless material writes.

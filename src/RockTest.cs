@@ -28,9 +28,7 @@ public class RockTest : MonoBehaviour {
 		float	scaleY = CAMERA_SCALE * height / 800;
 		
 		// As in Rock, texture offset follows world position, so tiled copies line up.
-		float	texXFactor = CAMERA_SCALE * transform.position.x / 1280;
-		
-		float	texX = texXFactor;
+		float	texX = CAMERA_SCALE * transform.position.x / 1280;
 		float	texY = CAMERA_SCALE * transform.position.y / 800;
 		
 		renderer.material.mainTextureOffset = new Vector2(texX, texY);

@@ -115,12 +115,12 @@ public class User
             maxDistance = distance;
         }
 
-        if ((bool)ServiceAPI.Instance)
+        if (ServiceAPI.Instance)
         {
             ServiceAPI.Instance.UpdateWithDistance(GameController.Instance.GetPlayerID(), distance);
         }
 
-        if ((bool)AndroidHub.Instance)
+        if (AndroidHub.Instance)
         {
             AndroidHub.Instance.LogEvent_Result(distance.ToString(), GameController.Instance.GetPlayerID().ToString(), Map.Instance.GetMapDataID().ToString());
         }

@@ -38,26 +38,26 @@ public class Util
     public static int GetIntValue(string key, string hashKey, int defaultVal)
     {
         int val = defaultVal;
-        int distance = PlayerPrefs.GetInt(key,defaultVal);
+        int stored = PlayerPrefs.GetInt(key,defaultVal);
         // The stored value is returned only when it is positive and its hash matches the stored
         // hash. Otherwise defaultVal is returned.
-        if (distance > 0)
+        if (stored > 0)
         {
-            string curHash = GetIntHash(distance);
+            string curHash = GetIntHash(stored);
             string prevHash = PlayerPrefs.GetString(hashKey, string.Empty);
             if (curHash == prevHash)
             {
-                val = distance;
+                val = stored;
             }
             else
             {
                 d("distance hash not match");
-                distance = defaultVal;
+                stored = defaultVal;
             }
         }
         else
         {
-            distance = defaultVal;
+            stored = defaultVal;
         }
         return val;
     }
@@ -121,16 +121,14 @@ public class Util
     public static string dc(string message)
     {
         // Throws FormatException if the message is not valid Base64.
-        byte[] message2 = System.Convert.FromBase64String(message);
-        string escaped_p = System.Text.Encoding.UTF8.GetString(message2);
-
-        return escaped_p;
+        byte[] bytes = System.Convert.FromBase64String(message);
+        return System.Text.Encoding.UTF8.GetString(bytes);
     }
 
     public static void LogEvent(string message)
     {
         // Skipped when AndroidHub.Instance converts to false.
-        if ((bool)AndroidHub.Instance)
+        if (AndroidHub.Instance)
         {
             AndroidHub.Instance.LogEvent(message);
         }
