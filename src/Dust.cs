@@ -13,11 +13,11 @@ public class Dust : MonoBehaviour
     int index;
     int type;
     float initY;
-    static string[] arr1 = new string[] { "fx_4_00", "fx_4_01", "fx_4_02"};
-    static string[] arr2 = new string[] { "fx_0_00", "fx_0_01", "fx_0_02"};
-    static string[] arr3 = new string[] { "fx_6_00", "fx_6_01"};
-    static float[] velArr = new float[] { -3, -2.5f, -2};
-    static float[] rotVelArr = new float[] { -200, -100, 100, 200 };
+    static string[] type1Sprites = new string[] { "fx_4_00", "fx_4_01", "fx_4_02"};
+    static string[] type2Sprites = new string[] { "fx_0_00", "fx_0_01", "fx_0_02"};
+    static string[] otherSprites = new string[] { "fx_6_00", "fx_6_01"};
+    static float[] velYs = new float[] { -3, -2.5f, -2};
+    static float[] velRots = new float[] { -200, -100, 100, 200 };
     
     private void Awake()
     {
@@ -31,28 +31,28 @@ public class Dust : MonoBehaviour
         if (type == 1)
         {
             // Only type 1 spins; other types keep the random 0 to 90 degree tilt set in Awake.
-            this.velRot = rotVelArr[Random.Range(0, rotVelArr.Length)];
+            this.velRot = velRots[Random.Range(0, velRots.Length)];
         }
         this.duration = duration;
         if (type == 1)
         {
-            index = Random.Range(0, arr1.Length);
-            sprite.SetSprite(arr1[index]);
+            index = Random.Range(0, type1Sprites.Length);
+            sprite.SetSprite(type1Sprites[index]);
         }
         else if (type == 2)
         {
-            index = Random.Range(0, arr2.Length);
-            sprite.SetSprite(arr2[index]);
+            index = Random.Range(0, type2Sprites.Length);
+            sprite.SetSprite(type2Sprites[index]);
         }
         else
         {
-            index = Random.Range(0, arr3.Length);
-            sprite.SetSprite(arr3[index]);
+            index = Random.Range(0, otherSprites.Length);
+            sprite.SetSprite(otherSprites[index]);
         }
-        // velY is indexed by the sprite index, so arr1 and arr2 (three entries) map onto all of
-        // velArr and arr3 (two entries) only reaches -3 and -2.5; the stored value is not read by
+        // velY is indexed by the sprite index, so the three type 1 and type 2 sprites map onto all
+        // of velYs and the two others only reach -3 and -2.5; the stored value is not read by
         // Update.
-        this.velY = velArr[index];
+        this.velY = velYs[index];
         age = 0;
         // Alpha drops by 1/duration per second, so type 1 fades from 1 to 0 over the whole
         // duration; a zero duration gives infinity here.

@@ -315,7 +315,7 @@ public class Hero : MonoBehaviour
 		isSkillClip=false;
 	}
 	
-	void SkillSAnimationCompleted(tk2dSpriteAnimator a, tk2dSpriteAnimationClip c)
+	void SkillSpeedUpAnimationCompleted(tk2dSpriteAnimator a, tk2dSpriteAnimationClip c)
 	{
 		isSkillClip=false;
 		ShowSkillEffect(PlayerData.SKILL_SPEED);
@@ -1030,7 +1030,7 @@ public class Hero : MonoBehaviour
 		isSkillClip = true;
 		
 
-		playerAnimator.AnimationCompleted = SkillSAnimationCompleted;
+		playerAnimator.AnimationCompleted = SkillSpeedUpAnimationCompleted;
 	
 		jumpClip = playerAnimator.GetClipByName("skillJumpClip");
 		stayClip = playerAnimator.GetClipByName("skillStayClip");
