@@ -293,8 +293,8 @@ public class GameController : MonoBehaviour
 		}
 
 		player.Show (false);
-		// The UI only needs updating when the language is not 0.
-		if (Option.Instance.Get (OptionData.LANG) != 0)
+		// The UI only needs updating when the language is not US.
+		if (Option.Instance.Get (OptionData.LANG) != (int)Language.US)
 		{
 			UpdateLang();
 		}

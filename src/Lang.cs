@@ -28,9 +28,9 @@ public class Lang {
 	}
 	
 	public string GetResource(string resource) {
-		// Option 0 keeps the base sprite name; any other value adds "_ko", e.g. "ui_menu" to
+		// US keeps the base sprite name; any other value adds "_ko", e.g. "ui_menu" to
 		// "ui_menu_ko".
-		if(Option.Instance.Get(OptionData.LANG) == 0) {
+		if(Option.Instance.Get(OptionData.LANG) == (int)Language.US) {
 			return resource;
 		}
 		return resource + "_ko";
@@ -49,8 +49,8 @@ public class Lang {
 		
 		texts.Clear();
 		
-		// Column 0 holds keys; option 0 reads column 2, others column 1.
-		var lang = (Option.Instance.Get(OptionData.LANG) == 0) ? 2 : 1;
+		// Column 0 holds keys; US reads column 2, others column 1.
+		var lang = (Option.Instance.Get(OptionData.LANG) == (int)Language.US) ? 2 : 1;
 		
 		for(int y = 1; y < lastY; y++) {
 			string val = csvGrid[lang, y];
