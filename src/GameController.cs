@@ -511,14 +511,15 @@ public class GameController : MonoBehaviour
 					}
 					// Order matters here. StartSkillPreMap changes the pattern or theme before
 					// MakeRocks builds the next rocks, and StartSkill runs after them so it can
-					// act on rocks that already exist, for example GetCollideRock for the fly skill.
+					// act on rocks that already exist, for example GetCollideRock for the fly
+					// skill.
 					if (skillStart)
 					{
 						StartSkillPreMap (skillID);
 					}
-					// On the slam that starts a skill, and always while skillID is the ice skill, the theme
-					// is not advanced by slamCount, so the theme loaded for the skill is not
-					// overwritten.
+					// On the slam that starts a skill, and always while skillID is the ice skill,
+					// the theme is not advanced by slamCount, so the theme loaded for the skill is
+					// not overwritten.
 					if (!skillStart && skillID != PlayerData.SKILL_ICE)
 					{
 						map.UpdateTheme (slamCount);
@@ -546,8 +547,8 @@ public class GameController : MonoBehaviour
 		int skillID = player.GetActiveSkill ();
 		if (skillID != -1)
 		{
-			// The 3D and rebirth skills are never timed out here, and skillDuration is not counted down for
-			// them.
+			// The 3D and rebirth skills are never timed out here, and skillDuration is not
+			// counted down for them.
 			if (skillID == PlayerData.SKILL_REBIRTH || skillID == PlayerData.SKILL_3D)
 			{
 				//no timeout
@@ -555,8 +556,8 @@ public class GameController : MonoBehaviour
 			else
 			{
 				skillDuration -= Time.deltaTime;
-				// The gem skill still counts down its duration, but player.UpdateSkill is not called for
-				// it.
+				// The gem skill still counts down its duration, but player.UpdateSkill is not
+				// called for it.
 				if (skillID != PlayerData.SKILL_GEM)
 				{
 					

@@ -69,8 +69,8 @@ public class GemBox : MonoBehaviour {
 
 
       int skillID = Hero.Instance.GetActiveSkill();
-      // The box breaks by itself only while the fly or 3D skill is active, once the hero passes its x
-      // position.
+      // The box breaks by itself only while the fly or 3D skill is active, once the hero passes
+      // its x position.
       if (skillID == PlayerData.SKILL_FLY || skillID == PlayerData.SKILL_3D)
       {
          if (Hero.Instance.GetX() > transform.position.x)

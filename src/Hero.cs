@@ -371,7 +371,8 @@ public class Hero : MonoBehaviour
 		{
 			if(isHeadHit)
 			{
-				// With the shield, speed, speed2 and hulk skills a rock overhead does not switch to the sit clip.
+				// With the shield, speed, speed2 and hulk skills a rock overhead does not switch to
+				// the sit clip.
 				if(activeSkillID != PlayerData.SKILL_SPEED && activeSkillID != PlayerData.SKILL_SPEED2 && activeSkillID != PlayerData.SKILL_SHIELD && activeSkillID != PlayerData.SKILL_HULK)
 					PlayClip(sitClip, false);
 			}
@@ -533,8 +534,8 @@ public class Hero : MonoBehaviour
 		// This refreshes the left, right and jump input flags before they are read below.
 		IngameUI.Instance.CheckMoveControl();
 
-		// With the fly skill the hero moves only along the aim vector toward the target rock and only
-		// while right is held; left stops it.
+		// With the fly skill the hero moves only along the aim vector toward the target rock and
+		// only while right is held; left stops it.
 		if(activeSkillID == PlayerData.SKILL_FLY)
 		{
 			if(IngameUI.Instance.isLeft)
@@ -660,7 +661,8 @@ public class Hero : MonoBehaviour
 							rock.Demolish();
 							Map.Instance.CreateRockFrag(transform.position.x - 0.5f, transform.position.y + 2);
 							Map.Instance.CreateRockFrag(transform.position.x + 0.5f, transform.position.y + 2);
-							// After the shield skill breaks a crushing rock, the up rock slide is stopped.
+							// After the shield skill breaks a crushing rock, the up rock slide is
+							// stopped.
 							Map.Instance.SetUpRockSlide(false);
 						}
 					}
@@ -673,8 +675,8 @@ public class Hero : MonoBehaviour
 					else
 					{
 
-						// The rebirth skill turns a crush into a zombie state that revives later; any other
-						// skill, or none, ends the run.
+						// The rebirth skill turns a crush into a zombie state that revives later; any
+						// other skill, or none, ends the run.
 						if(activeSkillID == PlayerData.SKILL_REBIRTH)
 						{
 							SetZombie();
